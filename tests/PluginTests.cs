@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -16,6 +18,20 @@ public class PluginTests
         DateTime end = DateTime.Now.AddSeconds(seconds);
         while (!done() && DateTime.Now < end) { Thread.Sleep(100); }
         return done();
+    }
+
+    [DllImport("libc")]
+    static extern int readlink(string path, byte[] buffer, int size);
+
+    // The files this process holds open, read off its handles in /proc.
+    static string[] OpenFiles()
+    {
+        return Directory.GetFiles("/proc/self/fd").Select(fd =>
+        {
+            byte[] buffer = new byte[4096];
+            int length = readlink(fd, buffer, buffer.Length);
+            return length > 0 ? Encoding.UTF8.GetString(buffer, 0, length) : "";
+        }).ToArray();
     }
 
     static BlockingCollection<SisenSendEventArgs> Subscribe(SisenMESS_Server_Inteface plugin)
@@ -75,6 +91,7 @@ public class PluginTests
         Assert.Equal(SisenSendtoType.UserID, e.SendToType);
         Assert.Equal("line1<br>line2", Encoding.UTF8.GetString(e.SendBytes));
         Assert.True(WaitFor(() => !File.Exists(good) && !File.Exists(bad), 10));
+        Assert.DoesNotContain(OpenFiles(), f => f.Contains("bad.sisenmsg"));
         Assert.False(sends.TryTake(out e, 500));
         plugin.StopService();
     }

@@ -33,6 +33,7 @@ namespace 服务器端群发消息插件
                 if (Fsw != null)
                 {
                     Fsw.EnableRaisingEvents = false;
+                    Fsw.Dispose();
                 }
             }
             catch
@@ -129,11 +130,12 @@ namespace 服务器端群发消息插件
 
         private void sendmsg(string filepath)
         {
+            StreamReader sr = null;
             try
             {
                 System.Threading.Thread.Sleep(1000);
 
-                StreamReader sr = new StreamReader(filepath, System.Text.Encoding.UTF8);
+                sr = new StreamReader(filepath, System.Text.Encoding.UTF8);
 
                 SisenSendEventArgs sendclient = new SisenSendEventArgs();
                 sendclient.IsMsg = bool.Parse(sr.ReadLine());
@@ -168,6 +170,13 @@ namespace 服务器端群发消息插件
             catch
             {
 
+            }
+            finally
+            {
+                if (sr != null)
+                {
+                    sr.Dispose();
+                }
             }
 
             try
